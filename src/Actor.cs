@@ -34,6 +34,14 @@ public class Actor : Tile {
 
     protected int count;
 
+    public Actor(Pos p, ID id) : base(p, id)
+    {
+        active = true;
+        team = Team.ENEMY;
+        map.occupied[pos] = this;
+        map.actors.Add(this);
+    }
+
     public virtual void Main()
     {
         switch (state) {

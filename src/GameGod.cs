@@ -28,7 +28,7 @@ public class GameGod : MonoBehaviour
     public TimerPanel timerPanel;
     public ScorePanel scorePanel;
     public MultiplierPanel multiplierPanel;
-    public SettingsButton settingsButton;
+    public OptionsButton settingsButton;
     public FontList font8;
     public FontList font16;
     public Camera cam;
@@ -347,6 +347,11 @@ public class GameGod : MonoBehaviour
         }
 
         frameCount++;
+    }
+
+    void Update() {
+        UpdateMouseHide();
+        DepthSorter.Sort();
     }
 
     //

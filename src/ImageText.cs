@@ -252,11 +252,11 @@ public class ImageText : MonoBehaviour
         // anchor, so they can be reused below.
         if (lines != null) {
             foreach (List<Image> line in lines) {
-                foreach (Image image in line) {
-                    if (image != null) {
-                        image.enabled = false;
-                        image.transform.SetParent(imagePoolAnchor.transform);
-                        imagePool.Push(image);
+                foreach (Image pooled in line) {
+                    if (pooled != null) {
+                        pooled.enabled = false;
+                        pooled.transform.SetParent(imagePoolAnchor.transform);
+                        imagePool.Push(pooled);
                     }
                 }
             }

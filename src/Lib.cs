@@ -145,9 +145,9 @@ public class Lib : MonoBehaviour {
       {"scout-horiz", new AnimScene( inst.scoutHoriz, true )},
 
       {"tribble", new AnimScene( inst.tribble, true )},
-      {"tribbleHatch", new AnimScene( inst.tribbleHatch, false, nextScene:"tribble" )},
+      {"tribbleHatch", new AnimScene( inst.tribbleHatch, false, segue:"tribble" )},
       {"tribbleEgg", new AnimScene( inst.tribbleEgg, true )},
-      {"tribbleEat", new AnimScene( inst.tribbleEat, false, nextScene:"tribbleEgg" )},
+      {"tribbleEat", new AnimScene( inst.tribbleEat, false, segue:"tribbleEgg" )},
 
       {"golem", new AnimScene( inst.golem, true )},
       {"bombGolem", new AnimScene( inst.bombGolem, true )},

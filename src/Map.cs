@@ -68,6 +68,35 @@ public class Map : Oblong {
 	public Player player;
 	public int left;
 
+	public Map () {
+		Tile.map = this;
+
+		height = DEFAULT_HEIGHT;
+		scaledHeight = height * SCALE;
+		planRect = new Oblong(0, 0, 0, height);
+
+		path = new Dictionary<Pos, int>();
+		pathList = new List<Dictionary<Pos, int>>() { path, pathThruWall };
+
+		camTileWidth = (int)(CamGod.WIDTH / SCALE);
+		camRightTile = left + camTileWidth;
+
+		while (planRect.width < DEFAULT_WIDTH) {
+			AddPlan(CHUNK_WIDTH);
+		}
+		chunkCountStart = chunkCount;
+
+		// clear the player's start
+		Pos start = new Pos(2, DEFAULT_HEIGHT / 2);
+		Fill(Tile.ID.NONE, 0, start.y - 1, start.x + 2, 3);
+
+		for (int i = 0; i < DEFAULT_WIDTH; i++) {
+			AddTileColumn();
+		}
+
+		player = new Player(start);
+	}
+
 	public void UpdateCamTarget () {
 		gg.camGod.setTarget(
 			new Vector3(left * SCALE + CamGod.WIDTH * 0.5f,
@@ -220,6 +249,9 @@ public class Map : Oblong {
 			// Every cell gets a floor tile, whether or not anything stands on it.
 			f = Tile.GetTile(tilePos, Tile.ID.FLOOR);
 			floor[tilePos] = f;
+			if (gg.debugging) {
+				f.AddDebugNum();
+			}
 		}
 
 		width++;

@@ -23,6 +23,26 @@ public class Player : Actor {
     public Dictionary<Tile.Dir, bool> dashDir;
     public static int total;
 
+    public Player(Pos p) : base(p, ID.PLAYER){
+        team = Team.PLAYER;
+        // GameGod runs the player itself
+        Tile.map.actors.Remove(this);
+        hat = true;
+        suffix = "Hat";
+        facing = Tile.Dir.RIGHT;
+        anim = new Anim(renderer, depthSorter, Lib.inst.playerScenes, "idleRightHat");
+        chargeAnim = Tile.map.AddAnim(Tile.gg.CreateSpriteObj(Lib.inst.blank, new Vector3(), "fx", "charge", transform), DepthSorter.last, Lib.inst.playerScenes, "hide");
+        swipePromptAnim = Tile.map.AddAnim(Tile.gg.CreateSpriteObj(Lib.inst.blank, new Vector3(), "ui", "swipePrompt", transform), DepthSorter.last, Lib.inst.playerScenes, "swipePrompt");
+        danger = new Dictionary<Tile.Dir, Anim>();
+        dashDir = new Dictionary<Tile.Dir, bool>();
+        for (int i = 0; i < Tile.DIRS_NONE.Length; i++){
+            danger[Tile.DIRS_NONE[i]] = Tile.map.AddAnim(Tile.gg.CreateSpriteObj(Lib.inst.blank, ScreenVec(), "fx", "danger"), DepthSorter.last, Lib.inst.dangerScenes, "hide");
+            dashDir[Tile.DIRS_NONE[i]] = false;
+        }
+        dashUIs = new List<SpriteRenderer>();
+        dashUIsDs = new List<DepthSorter>();
+    }
+
     public override void Main(){
         switch (state){
             case State.IDLE:

@@ -237,14 +237,14 @@ public class SpriteText : MonoBehaviour
 		{
 			foreach (List<SpriteRenderer> list in lines)
 			{
-				foreach (SpriteRenderer s in list)
+				foreach (SpriteRenderer pooled in list)
 				{
-					if ( s != null ) 
+					if ( pooled != null ) 
 					{
-						s.enabled = false;
-						s.transform.parent = spritePoolAnchor.transform;
+						pooled.enabled = false;
+						pooled.transform.parent = spritePoolAnchor.transform;
 
-						spritePool.Push(s);
+						spritePool.Push(pooled);
 					}
 				}
 			}

@@ -206,7 +206,7 @@ public class Tile
     /// </summary>
     public virtual void GetRenderer(Sprite sprite, string name, string layer = TILE_LAYER)
     {
-        renderer = gg.CreateSpriteObj(sprite, ScreenVec(), layer, name, pool: true);
+        renderer = gg.CreateSpriteObj(sprite, ScreenVec(), layer, name);
         gameObject = renderer.gameObject;
         transform = gameObject.transform;
         depthSorter = DepthSorter.last;
