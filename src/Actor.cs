@@ -38,6 +38,8 @@ public class Actor : Tile {
     {
         active = true;
         team = Team.ENEMY;
+        // tribbles eat walls, so they chase through them
+        ignoreWalls = id == ID.TRIBBLE;
         map.occupied[pos] = this;
         map.actors.Add(this);
     }

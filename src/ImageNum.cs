@@ -60,12 +60,11 @@ public class ImageNum : MonoBehaviour {
     }
   }
   public void SetValue(int value) {
-    // Draws nothing unless numbers holds exactly ten images, so any other digits count stops all
-    // drawing.
-    if( digits == 0 || numbers.Length != 10 ) {
+    // Draws nothing unless the sheet holds exactly ten digit sprites.
+    if( !initialised ) Init();
+    if( digits == 0 || numberSprites.Length != 10 ) {
       return;
     }
-    if( !initialised ) Init();
     this.value = value;
     string asString = string.Empty + value;
     while(asString.Length < digits) asString = "0" + asString;
