@@ -52,10 +52,12 @@ public static class Harness {
         return t;
     }
 
-    /// <summary>What was played since the last call.</summary>
+    /// <summary>What was played since the last call: the host's status lines, then what is left.</summary>
     public static string Sounds() {
-        var played = string.Join(" ", SoundGod.channels.SelectMany(c => c.played));
+        var shown = output.ToString().Split('\n').Where(l => l.Contains("| sounds: ")).Select(l => l.Substring(l.IndexOf("| sounds: ") + 10).Trim());
+        var played = string.Join(" ", shown.Concat(SoundGod.channels.SelectMany(c => c.played)));
         foreach (var channel in SoundGod.channels) channel.played.Clear();
+        output.GetStringBuilder().Clear();
         return played;
     }
 
