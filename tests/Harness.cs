@@ -25,6 +25,7 @@ public static class Harness {
         var scene = Scene.Build();
         scene.gameGod.debugging = debugging;
         output = new StringWriter();
+        System.Console.SetOut(output);
         var host = new Host(scene, output);
         host.Start();
         return host;

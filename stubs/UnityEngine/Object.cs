@@ -243,9 +243,10 @@ namespace UnityEngine
         static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         public static int frameCount;
 
-        /// <summary>Forgets every object, as a new run would start.</summary>
+        /// <summary>Destroys every object, so a new run starts with none.</summary>
         public static void Reset()
         {
+            foreach (var b in live.ToList()) DestroyNow(b.gameObject);
             live.Clear();
             toStart.Clear();
             destroyQueue.Clear();
