@@ -475,7 +475,7 @@ public class ImageText : MonoBehaviour
                     textLine2 = textLine.Substring(lastWordLength, textLine.Length - lastWordLength);
 
                     lines.Add(line1);
-                    textLines.Add(textLine);
+                    textLines.Add(textLine.Substring(0, lastWordLength));
                     lineWidths.Add(lineWidthPreLastWord);
                     lineHeights.Add(lineHeight);
                     lineHeightsTotal += lineHeight;

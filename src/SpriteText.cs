@@ -503,7 +503,7 @@ public class SpriteText : MonoBehaviour
 					lines.Add(curLine);
 					
 					// Set string
-					textLines.Add(curLineChars);
+					textLines.Add(curLineChars.Substring(0, lastWhitespaceIndex));
 
 					lineWidths.Add(lastWhiteWidth);
 					lineHeights.Add(curLineHeight);
