@@ -59,12 +59,12 @@ public class DebrisGfx : Gfx
 		int xe = Mathf.FloorToInt((v.x+size.x)*0.0625f);
 		int ye = Mathf.FloorToInt((v.y+size.y)*0.0625f);
 		
-		// The loop names are swapped: y walks tile columns and x walks tile rows, and p and
-		// tileRect are filled to match.
+		// The loop names are swapped: y walks tile columns and x walks tile rows of the screen,
+		// which counts up from the bottom; p takes the map row, which counts down from the top.
 		for (int y = xs; y <= xe; y++)
 		{for (int x = ys; x <= ye; x++)
 			{
-				p.x = y; p.y = x;
+				p.x = y; p.y = gg.map.height - 1 - x;
 				tileRect.x = y*16f;
 				tileRect.y = x*16f;
 				if (gg.map.ContainsTile(p)==false)
