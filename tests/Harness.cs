@@ -21,7 +21,7 @@ public static class Harness {
         Social.boards.Clear();
         ServiceCtrl.SignOut();
         ServiceCtrl.signInCallback = null;
-        PlayerPrefs.path = prefs ?? Path.GetTempFileName();
+        PlayerPrefs.path = prefs ?? Path.Combine(Path.GetTempPath(), "prefs-" + System.Guid.NewGuid() + ".txt");
         var scene = Scene.Build();
         scene.gameGod.debugging = debugging;
         output = new StringWriter();
