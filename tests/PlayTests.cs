@@ -27,6 +27,7 @@ public class PlayTests {
         Assert.Equal(2, gg.turnCount);
         Assert.Equal(1, MultiplierPanel.value.n);
         Assert.Contains("multi-end", Harness.Sounds());
+        Assert.Equal(2, ((ScoreGfx)gg.gfxs.Single(g => g is ScoreGfx)).digits.Count);
     }
 
     [Fact]

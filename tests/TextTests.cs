@@ -78,6 +78,8 @@ public class TextTests {
         Assert.Equal("0000010", GameGod.inst.scorePanel.text.msg);
         Assert.Equal("x02", GameGod.inst.multiplierPanel.text.msg);
         Assert.Equal("59", GameGod.inst.timerPanel.text.msg);
+        host.Command("wait 5");
+        Assert.Equal(1, GameGod.inst.multiplierPanel.text.transform.localScale.x, 5);
     }
 
     [Fact]
