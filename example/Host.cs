@@ -20,6 +20,13 @@ public class Host {
     public static string LEGEND = "legend: @ you, x you dead, # wall, X rock, $ gem wall, B bomb wall, ! potion, p peon, P peon3, s scout, " +
         "d dodger, ^ spike, k push-spike, t tribble, e tribble egg, g golem, G bomb golem, * star, + push-star, . floor";
 
+    static Dictionary<Tile.ID, char> CHARS = new Dictionary<Tile.ID, char>() {
+        {Tile.ID.WALL, '#'}, {Tile.ID.INDESTRUCTIBLE, 'X'}, {Tile.ID.GEM_WALL, '$'}, {Tile.ID.BOMB_WALL, 'B'},
+        {Tile.ID.POTION, '!'}, {Tile.ID.PEON, 'p'}, {Tile.ID.PEON3, 'P'}, {Tile.ID.SCOUT, 's'}, {Tile.ID.DODGER, 'd'},
+        {Tile.ID.SPIKE, '^'}, {Tile.ID.PUSH_SPIKE, 'k'}, {Tile.ID.TRIBBLE, 't'}, {Tile.ID.GOLEM, 'g'},
+        {Tile.ID.BOMB_GOLEM, 'G'}, {Tile.ID.STAR, '*'}, {Tile.ID.PUSH_STAR, '+'}
+    };
+
     public Scene scene;
     TextWriter output;
 
@@ -159,12 +166,6 @@ public class Host {
         if (t.id == Tile.ID.TRIBBLE && (t as Actor).harmless) {
             return 'e';
         }
-        var chars = new Dictionary<Tile.ID, char>() {
-            {Tile.ID.WALL, '#'}, {Tile.ID.INDESTRUCTIBLE, 'X'}, {Tile.ID.GEM_WALL, '$'}, {Tile.ID.BOMB_WALL, 'B'},
-            {Tile.ID.POTION, '!'}, {Tile.ID.PEON, 'p'}, {Tile.ID.PEON3, 'P'}, {Tile.ID.SCOUT, 's'}, {Tile.ID.DODGER, 'd'},
-            {Tile.ID.SPIKE, '^'}, {Tile.ID.PUSH_SPIKE, 'k'}, {Tile.ID.TRIBBLE, 't'}, {Tile.ID.GOLEM, 'g'},
-            {Tile.ID.BOMB_GOLEM, 'G'}, {Tile.ID.STAR, '*'}, {Tile.ID.PUSH_STAR, '+'}
-        };
-        return chars.ContainsKey(t.id) ? chars[t.id] : '?';
+        return CHARS.ContainsKey(t.id) ? CHARS[t.id] : '?';
     }
 }

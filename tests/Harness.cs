@@ -12,6 +12,9 @@ using Xunit;
 public static class Harness {
     public static StringWriter output;
 
+    public static GameGod gg { get { return GameGod.inst; } }
+    public static Map map { get { return GameGod.inst.map; } }
+
     public static Host Start(bool debugging = false, string prefs = null) {
         Engine.Reset();
         InitGame.initialized = false;

@@ -4,11 +4,10 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Harness;
 
 // Animation, effects, camera, depth sort, debug view, grid helpers and buttons, on input made here.
 public class PartsTests {
-    static GameGod gg { get { return GameGod.inst; } }
-    static Map map { get { return GameGod.inst.map; } }
 
     static Sprite[] Frames(string name, int n) {
         return Enumerable.Range(0, n).Select(i => Sprite.Create(name + i, 16, 16)).ToArray();

@@ -2,11 +2,10 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 // A run played through GameGod as the example's scene joins it; the player starts at (2,4).
 public class PlayTests {
-    static GameGod gg { get { return GameGod.inst; } }
-    static Map map { get { return GameGod.inst.map; } }
 
     [Fact]
     public void AWalkEasesThePlayerThenTheEnemiesThenTakesATurn() {

@@ -2,11 +2,10 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 // Pop-ups, options, sign-in, swipe and sound, through the scene as the example joins it.
 public class PopUpTests {
-    static GameGod gg { get { return GameGod.inst; } }
-    static Map map { get { return GameGod.inst.map; } }
 
     [Fact]
     public void PlayOnTheDeathPopUpStartsANewGameThroughTheTransition() {
