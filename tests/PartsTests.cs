@@ -244,11 +244,12 @@ public class PartsTests {
         var gone = gg.CreateSpriteObj(Lib.inst.blank, new Vector3(0, 0), "tile");
         DepthSorter.list.Clear();
         foreach (var r in new[] { high, low, lifted, gone }) DepthSorter.list.Add(r.GetComponent<DepthSorter>());
+        var goneSorter = gone.GetComponent<DepthSorter>();
         Object.Destroy(gone.gameObject);
         Engine.Frame();
         Engine.Frame();
-        Assert.Equal(3, DepthSorter.list.Count);
-        Assert.Equal(new[] { 0, 1, 2 }, new[] { high.sortingOrder, low.sortingOrder, lifted.sortingOrder });
+        Assert.DoesNotContain(goneSorter, DepthSorter.list);
+        Assert.True(high.sortingOrder < low.sortingOrder && low.sortingOrder < lifted.sortingOrder);
     }
 
     [Fact]

@@ -268,6 +268,19 @@ public class PlayTests {
     }
 
     [Fact]
+    public void SpritesOnScreenAreDepthSortedAndLeaveTheSortWhenScrolledOff() {
+        var host = Harness.Arena();
+        var wall = Harness.Place(2, 5, Tile.ID.WALL);
+        var mark = gg.CreateSpriteObj(Lib.inst.blank, Tile.ScreenVec(new Pos(2, 3)), "fx").GetComponent<DepthSorter>();
+        host.Command("wait 1");
+        Assert.All(map.floor.Values.Where(f => f.pos.x < map.left + map.camTileWidth), f => Assert.Contains(f.depthSorter, DepthSorter.list));
+        Assert.True(wall.renderer.sortingOrder > map.player.renderer.sortingOrder);
+        for (int i = 0; i < 10; i++) host.Command("d");
+        Assert.DoesNotContain(mark, DepthSorter.list);
+        Assert.Contains(map.player.depthSorter, DepthSorter.list);
+    }
+
+    [Fact]
     public void TheTimerRunningOutKillsThePlayer() {
         var host = Harness.Arena();
         gg.timerPanel.value = 1;

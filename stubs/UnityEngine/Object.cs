@@ -240,6 +240,8 @@ namespace UnityEngine
         internal static List<Behaviour> live = new List<Behaviour>();
         internal static List<Behaviour> toStart = new List<Behaviour>();
         internal static List<Object> destroyQueue = new List<Object>();
+        internal static List<SpriteRenderer> renderers = new List<SpriteRenderer>();
+        static HashSet<SpriteRenderer> seen = new HashSet<SpriteRenderer>();
         static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         public static int frameCount;
 
@@ -250,6 +252,8 @@ namespace UnityEngine
             live.Clear();
             toStart.Clear();
             destroyQueue.Clear();
+            renderers.Clear();
+            seen.Clear();
             frameCount = 0;
             Input.Reset();
         }
@@ -275,6 +279,7 @@ namespace UnityEngine
                 toStart.Add(b);
                 Call(b, "Awake");
             }
+            else if (c is SpriteRenderer r) renderers.Add(r);
         }
 
         internal static void Wake(GameObject go)
@@ -293,6 +298,7 @@ namespace UnityEngine
             foreach (var phase in new[] { "FixedUpdate", "Update", "LateUpdate" })
                 foreach (var b in live.ToList())
                     if (!b.destroyed && b.enabled && !toStart.Contains(b)) Call(b, phase);
+            Cull();
             foreach (var b in live.ToList())
                 if (!b.destroyed && b.GetComponent<Camera>() != null) Call(b, "OnPostRender");
             while (destroyQueue.Count > 0)
@@ -303,6 +309,35 @@ namespace UnityEngine
             }
             Input.EndFrame();
             frameCount++;
+        }
+
+        /// <summary>
+        /// Culling before rendering, as Unity does: a sprite renderer that came into or left the
+        /// main camera's view since the last frame has its object's scripts told.
+        /// </summary>
+        static void Cull()
+        {
+            Camera cam = Camera.main;
+            renderers.RemoveAll(r => r.destroyed);
+            seen.RemoveWhere(r => r.destroyed);
+            foreach (var r in renderers.ToList())
+            {
+                bool visible = r.enabled && r.sprite != null && cam != null && InView(cam, r);
+                if (visible == seen.Contains(r)) continue;
+                if (visible) seen.Add(r); else seen.Remove(r);
+                foreach (var c in r.gameObject.components.OfType<Behaviour>().ToList())
+                    if (!c.destroyed) Call(c, visible ? "OnBecameVisible" : "OnBecameInvisible");
+            }
+        }
+
+        static bool InView(Camera cam, SpriteRenderer r)
+        {
+            float h = cam.orthographicSize, w = h * Screen.width / Screen.height;
+            Vector3 c = cam.transform.position;
+            Bounds b = r.sprite.bounds;
+            Vector3 p = r.transform.TransformPoint(b.min), q = r.transform.TransformPoint(b.min + b.size);
+            return Math.Max(p.x, q.x) >= c.x - w && Math.Min(p.x, q.x) <= c.x + w
+                && Math.Max(p.y, q.y) >= c.y - h && Math.Min(p.y, q.y) <= c.y + h;
         }
 
         /// <summary>Ends the run: OnApplicationQuit, then every object is destroyed.</summary>
