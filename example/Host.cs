@@ -74,7 +74,7 @@ public class Host {
 
     bool Busy() {
         var popUp = scene.popUp;
-        return scene.gameGod.state != GameGod.State.IDLE || popUp.delayedPopUp != null || popUp.popUpQueue.Count > 0
+        return scene.gameGod.state != GameGod.State.IDLE || SwipePlate.swipe != Tile.Dir.NONE || popUp.delayedPopUp != null || popUp.popUpQueue.Count > 0
             || popUp.GetComponentsInChildren<Animator>().Any(a => a.playing);
     }
 
@@ -87,8 +87,8 @@ public class Host {
         }
         var plate = scene.gameUI.swipePlate.gameObject;
         var from = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
-        plate.GetComponent<IPointerDownHandler>().OnPointerDown(new PointerEventData() { position = from });
-        plate.GetComponent<IPointerUpHandler>().OnPointerUp(new PointerEventData() { position = from + step[direction] });
+        Engine.pointerEvents.Add(() => plate.GetComponent<IPointerDownHandler>().OnPointerDown(new PointerEventData() { position = from }));
+        Engine.pointerEvents.Add(() => plate.GetComponent<IPointerUpHandler>().OnPointerUp(new PointerEventData() { position = from + step[direction] }));
         return true;
     }
 

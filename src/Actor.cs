@@ -427,8 +427,9 @@ public class Actor : Tile {
         var w = int.MaxValue;
         Tile.Dir dir = Tile.Dir.NONE;
         for (int i = 0; i < Tile.DIRS.Length; i++) {
-            // Offsetting the start by turnCount rotates the tie-break order from turn to turn.
-            var j = Tile.DIRS[(turnCount + i) % Tile.DIRS.Length];
+            // Offsetting the start by the game's turnCount rotates the tie-break order from turn
+            // to turn.
+            var j = Tile.DIRS[(gg.turnCount + i) % Tile.DIRS.Length];
             var v = pos.Dir(j,
                     1);
             if (map.Contains(v)) {
@@ -459,7 +460,7 @@ public class Actor : Tile {
         var w = 0;
         Tile.Dir dir = Tile.Dir.NONE;
         for (int i = 0; i < Tile.DIRS.Length; i++) {
-            var j = Tile.DIRS[(turnCount + i) % Tile.DIRS.Length];
+            var j = Tile.DIRS[(gg.turnCount + i) % Tile.DIRS.Length];
             var v = pos.Dir(j,
                     1);
             if (map.Contains(v) && map.path.ContainsKey(v)) {

@@ -29,32 +29,30 @@ public class Settings : MonoBehaviour {
     }
 
     public void OnClickSound () {
-        soundOn = Flip("soundOn", soundOn);
+        Flip("soundOn", ref soundOn);
     }
 
     public void OnClickScreenShake () {
-        screenShakeOn = Flip("screenShakeOn", screenShakeOn);
+        Flip("screenShakeOn", ref screenShakeOn);
     }
 
     public void OnClickDebris () {
-        debrisOn = Flip("debrisOn", debrisOn);
+        Flip("debrisOn", ref debrisOn);
     }
 
     public void OnClickScoreFx () {
-        scoreFxOn = Flip("scoreFxOn", scoreFxOn);
+        Flip("scoreFxOn", ref scoreFxOn);
     }
 
     public void OnClickRepeatMove () {
-        repeatMoveOn = Flip("repeatMoveOn", repeatMoveOn);
+        Flip("repeatMoveOn", ref repeatMoveOn);
     }
 
-    private bool Flip (string key, bool value) {
+    private void Flip (string key, ref bool value) {
         value = !value;
 
         PlayerPrefs.SetInt(key, value ? 1 : 0);
 
         SoundGod.PlayButton();
-
-        return value;
     }
 }

@@ -10,6 +10,7 @@ public class SwipePlate : MonoBehaviour, IPointerDownHandler, IPointerUpHandler 
     public static Tile.Dir swipe = Tile.Dir.NONE;
 
     Vector2 downPos;
+    bool stepped;
 
     public void OnPointerDown (PointerEventData p) {
         downPos = p.position;
@@ -24,10 +25,18 @@ public class SwipePlate : MonoBehaviour, IPointerDownHandler, IPointerUpHandler 
         } else if (d.y != 0) {
             swipe = d.y > 0 ? Tile.Dir.UP : Tile.Dir.DOWN;
         }
+        stepped = false;
     }
 
-    // the swipe has been read by the frame's input check
+    // pointer events come in Update, after the frame's fixed steps
+    void FixedUpdate () {
+        stepped = true;
+    }
+
+    // the swipe has been read by a fixed step's input check
     void LateUpdate () {
-        swipe = Tile.Dir.NONE;
+        if (stepped) {
+            swipe = Tile.Dir.NONE;
+        }
     }
 }

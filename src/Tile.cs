@@ -292,6 +292,9 @@ public class Tile
                 // tile's centre and faces back toward it, so it seems to burst out. With no room a
                 // single peon takes this tile's own position.
                 var list = map.EmptyNeighbours(pos, FLIP_DIR[d]);
+                // Kill runs before the spawns, so in the no-room case it frees the square in
+                // map.occupied that the new peon then takes.
+                Kill(true);
 
                 if (list.Count > 0)
                 {
@@ -310,9 +313,6 @@ public class Tile
                     var a = t as Actor;
                     a.spawned = true;
                 }
-                // Kill runs after the spawns. In the no-room case the new peon sits at the same
-                // pos, so Kill's map.tiles.Remove(pos) is keyed to the same square.
-                Kill(true);
                 break;
             case ID.GOLEM:
                 gg.CreateDebris(id, pos, 4);
@@ -369,21 +369,20 @@ public class Tile
             case ID.BOMB_WALL:
                 gg.CreateDebris(ID.WALL, pos, 4);
                 gg.AddScore(10, pos);
-                // The blast is set off before Kill, while this tile is still in map.tiles.
+                Kill();
                 map.Blast(pos, d);
                 sfx = "blast";
                 volume = 0.5f;
                 WallDieSfx();
-                Kill();
                 break;
             case ID.BOMB_GOLEM:
                 gg.CreateDebris(ID.WALL, pos, 4);
                 gg.AddScore(20, pos);
+                Kill();
                 map.Blast(pos, d);
                 sfx = "blast";
                 volume = 0.5f;
                 WallDieSfx();
-                Kill();
                 break;
             // Indestructible walls only thud; they are never removed.
             case ID.INDESTRUCTIBLE:

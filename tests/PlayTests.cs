@@ -222,6 +222,38 @@ public class PlayTests {
     }
 
     [Fact]
+    public void ASquareOfBombWallsBlastsOnceEach() {
+        var host = Harness.Arena();
+        foreach (var p in new[] { new Pos(3, 4), new Pos(4, 4), new Pos(4, 3), new Pos(3, 3) }) Harness.Place(p.x, p.y, Tile.ID.BOMB_WALL);
+        host.Command("d");
+        Assert.Empty(map.tiles);
+        Assert.Equal(40, ScorePanel.score.n);
+    }
+
+    [Fact]
+    public void AWalledInPeon3LeavesOnePeonOnItsSquare() {
+        var host = Harness.Arena();
+        Harness.Place(3, 4, Tile.ID.PEON3);
+        foreach (var p in new[] { new Pos(4, 4), new Pos(3, 3), new Pos(3, 5) }) Harness.Place(p.x, p.y, Tile.ID.INDESTRUCTIBLE);
+        host.Command("d");
+        var peon = map.occupied[new Pos(3, 4)];
+        Assert.Equal(Tile.ID.PEON, peon.id);
+        Assert.True(peon.active);
+        host.Command("d");
+        Assert.Equal(new Pos(2, 4), map.player.pos);
+        Assert.False(peon.active);
+    }
+
+    [Fact]
+    public void TheChaseTieBreakTurnsWithTheGamesTurn() {
+        Harness.Arena();
+        var peon = (Actor)Harness.Place(4, 2, Tile.ID.PEON, Tile.Dir.UP);
+        map.FillPath(new System.Collections.Generic.List<Tile>() { map.player });
+        var chosen = Enumerable.Range(0, 4).Select(turn => { gg.turnCount = turn; return peon.Chase(); });
+        Assert.Equal(new[] { Tile.Dir.DOWN, Tile.Dir.LEFT }, chosen.Distinct().OrderBy(d => d));
+    }
+
+    [Fact]
     public void AnEnemyStrikeKnocksOffTheHatThenKills() {
         var host = Harness.Arena();
         ServiceCtrl.SignIn(null, true);

@@ -77,6 +77,18 @@ public class PopUpTests {
     }
 
     [Fact]
+    public void TheSoundOptionClicksOnlyWhenItTurnsSoundOn() {
+        var host = Harness.Start();
+        host.Command("click play");
+        host.Command("esc");
+        Harness.Sounds();
+        host.Command("click sound");
+        Assert.DoesNotContain("button", Harness.Sounds());
+        host.Command("click sound");
+        Assert.Contains("button", Harness.Sounds());
+    }
+
+    [Fact]
     public void ARepeatedKeyMovesOnceWhileRepeatIsOff() {
         Harness.Arena();
         Input.SetKey(KeyCode.S, true);

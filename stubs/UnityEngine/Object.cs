@@ -242,6 +242,8 @@ namespace UnityEngine
         internal static List<Object> destroyQueue = new List<Object>();
         internal static List<SpriteRenderer> renderers = new List<SpriteRenderer>();
         static HashSet<SpriteRenderer> seen = new HashSet<SpriteRenderer>();
+        /// <summary>Pointer events the host gives, sent in the next frame's Update phase, as Unity's event system does.</summary>
+        public static List<Action> pointerEvents = new List<Action>();
         static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         public static int frameCount;
 
@@ -254,6 +256,7 @@ namespace UnityEngine
             destroyQueue.Clear();
             renderers.Clear();
             seen.Clear();
+            pointerEvents.Clear();
             frameCount = 0;
             Input.Reset();
         }
@@ -296,8 +299,16 @@ namespace UnityEngine
                 foreach (var b in starting) if (!b.destroyed) Call(b, "Start");
             }
             foreach (var phase in new[] { "FixedUpdate", "Update", "LateUpdate" })
+            {
+                if (phase == "Update")
+                {
+                    var events = pointerEvents.ToList();
+                    pointerEvents.Clear();
+                    foreach (var e in events) e();
+                }
                 foreach (var b in live.ToList())
                     if (!b.destroyed && b.enabled && !toStart.Contains(b)) Call(b, phase);
+            }
             Cull();
             foreach (var b in live.ToList())
                 if (!b.destroyed && b.GetComponent<Camera>() != null) Call(b, "OnPostRender");
