@@ -560,6 +560,7 @@ public class Actor : Tile {
             EaseGfx gfx = new EaseGfx(gg.CreateSpriteObj(renderer.sprite, start,
                             "Entities", gameObject.name + "-ghost"),
                     dest, Easing.Linear, frames * (total + 2));
+            gfx.ds = DepthSorter.last;
             gfx.renderer.color = col;
             gfx.killMethod = Gfx.KillMethod.LEVEL_SPRITE_POOL;
             gg.gfxs.Add(gfx);
@@ -593,6 +594,7 @@ public class Actor : Tile {
                     speed,
                     gg.CreateSpriteObj(renderer.sprite, start,
                         "Entities", gameObject.name + "-ghost"));
+            gfx.ds = DepthSorter.last;
             gfx.renderer.color = col;
             gfx.killMethod = Gfx.KillMethod.LEVEL_SPRITE_POOL;
             gg.gfxs.Add(gfx);

@@ -8,7 +8,7 @@ public class ImageText : MonoBehaviour
 {
     protected static Vector3 defaultScale = new Vector3(1f, 1f, 1f);
 
-    public static bool initialised = false;
+    public bool initialised = false;
 
     [HideInInspector]
     public List<List<Image>> lines;
@@ -81,10 +81,9 @@ public class ImageText : MonoBehaviour
     protected Sprite[] sprites;
     
     /// <summary>
-    /// Shared by every ImageText and filled once, from whichever instance first updates while
-    /// initialised is false, so all instances use that first font list.
+    /// This text's own table, filled once from its font list the first time it updates.
     /// </summary>
-    public static Dictionary<char, Sprite> characters;
+    public Dictionary<char, Sprite> characters;
 
 
 
@@ -376,6 +375,7 @@ public class ImageText : MonoBehaviour
                 } else {
                     newChar = new GameObject("char-" + c + string.Empty + i);
                     image = newChar.AddComponent<Image>();
+                    image.enabled = visible;
                 }
 
                 newChar.transform.SetParent(this.transform);

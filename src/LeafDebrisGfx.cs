@@ -86,8 +86,8 @@ public class LeafDebrisGfx : Gfx
 		// to be made pixel perfect, finish a curve ?
 		// easy enough to do - this is done for z to keep smooth motion ?
 		objPos.x = Mathf.Floor (v.x);
-		// Flipped by the map height, unlike DebrisGfx.
-		objPos.y = Mathf.Floor (gg.map.height - (v.y + v.z));
+		// Flipped by the map's height in pixels, as DebrisGfx flips its collision rows.
+		objPos.y = Mathf.Floor (gg.map.scaledHeight - (v.y + v.z));
 		objPos.z = transform.localPosition.z;
 		transform.localPosition = objPos;
 

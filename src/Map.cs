@@ -72,11 +72,10 @@ public class Map : Oblong {
 		Tile.map = this;
 
 		height = DEFAULT_HEIGHT;
-		scaledHeight = height * SCALE;
 		planRect = new Oblong(0, 0, 0, height);
 
 		path = new Dictionary<Pos, int>();
-		pathList = new List<Dictionary<Pos, int>>() { path, pathThruWall };
+		pathList = new List<Dictionary<Pos, int>>() { pathThruWall, path };
 
 		camTileWidth = (int)(CamGod.WIDTH / SCALE);
 		camRightTile = left + camTileWidth;

@@ -239,9 +239,10 @@ public class ScoreUI : MonoBehaviour {
 
             if (symbol != null) symbol.enabled = value;
 
-            // The count comes from the raw value, so it ignores minDigits padding and maxDigits
-            // cutting.
+            // Counts what UpdateDigits shows: padded to minDigits here, cut at maxDigits by the
+            // loop.
             int l = CurrentDigits();
+            if (l < minDigits) l = minDigits;
 
             for (int i=0; i<maxDigits; i++) {
                 if (i<l) {

@@ -392,6 +392,7 @@ public class SpriteText : MonoBehaviour
 				{
 					newChar = new GameObject("char-"+c+""+i);
 					s = newChar.AddComponent<SpriteRenderer>();
+					s.enabled = visible;
 				}
 
 				newChar.transform.parent = this.transform;

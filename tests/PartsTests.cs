@@ -141,11 +141,17 @@ public class PartsTests {
         player.CreateEaseGhost(new Vector3(), new Vector3(16, 0), 2, 3);
         Assert.Equal(new[] { 0.25f, 0.5f, 0.75f }, gg.gfxs.Select(g => g.renderer.color.a));
         Assert.Equal(new float[] { 8, 6, 4 }, gg.gfxs.Select(g => ((EaseGfx)g).steps));
+        var ghosts = gg.gfxs.ToList();
         gg.gfxs.Clear();
         player.CreateBezierGhost(new Vector3(), new Vector3(16, 0), new Vector3(), new Vector3(), 1, 2);
         Assert.Equal(2 / 3f, gg.gfxs[0].renderer.color.a, 5);
         Assert.Equal(1 / 3f, gg.gfxs[1].renderer.color.a, 5);
         Assert.Equal(new[] { 0.5f, 0.25f }, gg.gfxs.Select(g => ((BezierGfx)g).speed));
+        ghosts.AddRange(gg.gfxs);
+        var sorters = ghosts.Select(g => g.renderer.GetComponent<DepthSorter>()).ToList();
+        foreach (var ghost in ghosts) ghost.Kill();
+        Assert.DoesNotContain("DS not declared", Harness.output.ToString());
+        Assert.Empty(DepthSorter.list.Intersect(sorters));
     }
 
     [Fact]
@@ -162,7 +168,9 @@ public class PartsTests {
         Rng.Init(1);
         var leaf = new LeafDebrisGfx(gg.CreateSpriteObj(Lib.inst.blank, new Vector3(), "fx"), DepthSorter.last, new Vector3(120, 60, -20));
         Assert.Equal(0, leaf.renderer.color.a);
-        for (int i = 0; i < LeafDebrisGfx.DELAY && leaf.active; i++) leaf.Main();
+        int frames = 0;
+        for (; frames < LeafDebrisGfx.DELAY && leaf.active; frames++) leaf.Main();
+        Assert.Equal(LeafDebrisGfx.DELAY, frames);
         Assert.False(leaf.active);
     }
 

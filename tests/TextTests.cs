@@ -66,8 +66,19 @@ public class TextTests {
         Assert.Equal(4, text.GetComponentsInChildren<Image>().Length);
         text.SetVisible(false);
         Assert.All(text.lines[0], i => Assert.False(i.enabled));
+        text.SetText("abcdefghij");
+        Assert.All(text.lines[0], i => Assert.False(i.enabled));
         text.SetVisible(true);
         Assert.All(text.lines[0], i => Assert.True(i.enabled));
+    }
+
+    [Fact]
+    public void EachTextDrawsWithItsOwnFont() {
+        var host = Harness.Arena();
+        host.Command("z");
+        var death = Harness.Open<DeathPopUp>();
+        Assert.Equal(16, death.title.lines[0][0].sprite.rect.width);
+        Assert.Equal(8, death.msg.lines[0][0].sprite.rect.width);
     }
 
     [Fact]
@@ -94,6 +105,8 @@ public class TextTests {
         Assert.Equal("font-small-chunk-8x8_0", text.lines[0][0].sprite.name);
         text.SetVisible(false);
         Assert.All(text.lines[1], s => Assert.False(s.enabled));
+        text.SetText("abcdefghij");
+        Assert.All(text.lines.SelectMany(l => l), s => Assert.False(s.enabled));
     }
 
     [Fact]
@@ -130,6 +143,9 @@ public class TextTests {
         Assert.All(ui.numbers, i => Assert.Equal(0.5f, i.color.a));
         ui.visible = false;
         Assert.False(symbol.enabled || ui.numbers.Any(i => i.enabled));
+        ui.value = 5;
+        ui.visible = true;
+        Assert.Equal(2, ui.numbers.Count(i => i.enabled));
         ui.SetImage(Sprite.Create("star", 8, 8));
         Assert.Equal("star", ui.numbers[0].sprite.name);
         Assert.True(ui.numbers[0].enabled && !ui.numbers[1].enabled);
