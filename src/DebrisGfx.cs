@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Bouncing debris: x and y are map pixels, z is height, with negative z meaning above the ground.
+/// Bouncing debris: x and y are screen pixels (y counting up), z is height, with negative z
+/// meaning above the ground.
 /// </summary>
 public class DebrisGfx : Gfx
 {

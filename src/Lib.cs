@@ -133,7 +133,7 @@ public class Lib : MonoBehaviour {
     // unit; for a 9-wide sprite, digits step by 8. Throws if scoreDigits is empty.
     inst.scoreDigitWidth = inst.scoreDigits[0].bounds.size.x - 1; 
 
-    // Non-looping scenes with nextScene chain into another scene, such as tribbleHatch into
+    // Non-looping scenes with a segue chain into another scene, such as tribbleHatch into
     // tribble and tribbleEat back into tribbleEgg.
     inst.monsterScenes = new Dictionary<string,AnimScene>() {
       {"peon", new AnimScene( inst.peon, true )},

@@ -38,6 +38,7 @@ public class PlayTests {
         Assert.Equal(30, ScorePanel.score.n);
         Assert.False(map.tiles.ContainsKey(new Pos(3, 4)));
         Assert.Equal(new Pos(2, 4), map.player.pos);
+        Assert.Equal(Tile.ScreenVec(new Pos(2, 4)), map.player.transform.localPosition);
         Assert.Equal(4, MultiplierPanel.value.n);
         Assert.Equal(4, PlayerPrefs.GetInt("bestMultiplier"));
         Assert.Contains("wall-die", Harness.Sounds());

@@ -116,6 +116,8 @@ public class PopUpTests {
         host.Command("click login");
         Assert.False(ServiceCtrl.SignedIn());
         Assert.Equal(" google play log in", login.text.text);
+        host.Command("z");
+        Assert.Equal(new long[] { 120, 120 }, Social.boards[""]);
     }
 
     [Fact]

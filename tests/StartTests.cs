@@ -17,6 +17,9 @@ public class StartTests {
         Assert.Equal(0, ScorePanel.score.n);
         Assert.Equal(1, MultiplierPanel.value.n);
         Assert.NotNull(Harness.Open<Instructions>());
+        var layout = map.tiles.Select(t => t.Key + ":" + t.Value.id).ToList();
+        Harness.Start();
+        Assert.Equal(layout, GameGod.inst.map.tiles.Select(t => t.Key + ":" + t.Value.id));
     }
 
     [Fact]

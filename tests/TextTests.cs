@@ -91,6 +91,9 @@ public class TextTests {
         Assert.Equal("59", GameGod.inst.timerPanel.text.msg);
         host.Command("wait 5");
         Assert.Equal(1, GameGod.inst.multiplierPanel.text.transform.localScale.x, 5);
+        GameGod.inst.multiplierPanel.Add();
+        Harness.Frames(5);
+        Assert.Equal(1.25f, GameGod.inst.multiplierPanel.text.transform.localScale.x, 5);
     }
 
     [Fact]

@@ -42,11 +42,6 @@ namespace UnityEngine
             if (obj != null) Engine.DestroyNow(obj);
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return Instantiate(original, null);
-        }
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             GameObject go = original as GameObject ?? (original as Component).gameObject;
@@ -245,7 +240,6 @@ namespace UnityEngine
         /// <summary>Pointer events the host gives, sent in the next frame's Update phase, as Unity's event system does.</summary>
         public static List<Action> pointerEvents = new List<Action>();
         static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-        public static int frameCount;
 
         /// <summary>Destroys every object, so a new run starts with none.</summary>
         public static void Reset()
@@ -257,7 +251,6 @@ namespace UnityEngine
             renderers.Clear();
             seen.Clear();
             pointerEvents.Clear();
-            frameCount = 0;
             Input.Reset();
         }
 
@@ -319,7 +312,6 @@ namespace UnityEngine
                 foreach (var o in queue) DestroyNow(o);
             }
             Input.EndFrame();
-            frameCount++;
         }
 
         /// <summary>

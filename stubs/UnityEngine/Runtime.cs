@@ -47,9 +47,7 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader;
-
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
 
         public bool SetPass(int pass) { return true; }
     }
@@ -86,14 +84,12 @@ namespace UnityEngine
         public const int LINES = 1;
         public const int QUADS = 7;
         public static List<Vector3> vertices = new List<Vector3>();
-        public static List<int> modes = new List<int>();
         public static Color color;
-        public static int matrixDepth;
 
-        public static void PushMatrix() { matrixDepth++; }
-        public static void PopMatrix() { matrixDepth--; }
+        public static void PushMatrix() { }
+        public static void PopMatrix() { }
         public static void LoadProjectionMatrix(Matrix4x4 m) { }
-        public static void Begin(int mode) { modes.Add(mode); }
+        public static void Begin(int mode) { }
         public static void End() { }
         public static void Vertex(Vector3 v) { vertices.Add(v); }
         public static void Color(Color c) { color = c; }
@@ -272,8 +268,6 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { Values()[key] = value; }
 
-        public static void DeleteAll() { Values().Clear(); }
-
         public static void Save()
         {
             File.WriteAllLines(_path, Values().Select(kv => kv.Key + "=" + kv.Value));
@@ -326,8 +320,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         public string name;
-
-        public bool IsName(string n) { return n == name; }
     }
 
     /// <summary>

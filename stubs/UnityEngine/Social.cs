@@ -10,8 +10,6 @@ namespace UnityEngine.SocialPlatforms
 {
     public interface ILocalUser
     {
-        bool authenticated { get; }
-        string userName { get; }
         void Authenticate(Action<bool> callback);
     }
 }
@@ -22,8 +20,7 @@ namespace UnityEngine
     {
         class LocalUser : ILocalUser
         {
-            public bool authenticated { get; set; }
-            public string userName { get { return "local player"; } }
+            public bool authenticated;
 
             public void Authenticate(Action<bool> callback)
             {
@@ -53,7 +50,7 @@ namespace UnityEngine
             {
                 Console.WriteLine("leaderboard " + (board.Key == string.Empty ? "(default)" : board.Key) + ":");
                 int rank = 1;
-                foreach (var score in board.Value.OrderByDescending(s => s)) Console.WriteLine("  " + rank++ + ". " + score + " " + user.userName);
+                foreach (var score in board.Value.OrderByDescending(s => s)) Console.WriteLine("  " + rank++ + ". " + score + " local player");
             }
             if (boards.Count == 0) Console.WriteLine("leaderboard: no scores");
         }
