@@ -235,9 +235,12 @@ namespace UnityEngine
         internal static List<Behaviour> live = new List<Behaviour>();
         internal static List<Behaviour> toStart = new List<Behaviour>();
         internal static List<Object> destroyQueue = new List<Object>();
-        internal static List<SpriteRenderer> renderers = new List<SpriteRenderer>();
+        static List<SpriteRenderer> renderers = new List<SpriteRenderer>();
         static HashSet<SpriteRenderer> seen = new HashSet<SpriteRenderer>();
-        /// <summary>Pointer events the host gives, sent in the next frame's Update phase, as Unity's event system does.</summary>
+        /// <summary>
+        /// Pointer events the host gives, sent in the next frame's Update phase, as Unity's event
+        /// system does.
+        /// </summary>
         public static List<Action> pointerEvents = new List<Action>();
         static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
