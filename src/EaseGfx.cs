@@ -23,7 +23,8 @@ public class EaseGfx : Gfx
 	
 	public EaseGfx (Vector3 dest, Ease ease, int frames)
 	{
-		SetMove (dest, ease, frames);
+		// No object yet to start from, so the move starts from vec.
+		SetMove (vec, dest, ease, frames);
 	}
 
 	public EaseGfx (GameObject gameObject, Vector3 dest, Ease ease, int frames)

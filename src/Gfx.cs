@@ -78,10 +78,9 @@ public class Gfx
 	public void SetPosFromMap(float x, float y, Map map)
 	{
 		v.x = x;
-		// v is stored flipped while the drawn position uses y unflipped.
 		v.y = (map.height - y); // flip -y into +y
 		objPos.x = Mathf.Round (x);
-		objPos.y = Mathf.Round (y);
+		objPos.y = Mathf.Round (v.y);
 		objPos.z = 0;
 		transform.localPosition = objPos;
 	}

@@ -65,15 +65,18 @@ public class ImageNum : MonoBehaviour {
     if( digits == 0 || numberSprites.Length != 10 ) {
       return;
     }
+    // The sheet has no minus sign, so negative values are clamped to 0, as ScoreUI does.
+    if( value < 0 ) value = 0;
     this.value = value;
     string asString = string.Empty + value;
     while(asString.Length < digits) asString = "0" + asString;
+    // Too many digits are cut from the right, as ScoreUI does.
+    if( asString.Length > digits ) asString = asString.Substring(0, digits);
     // Starts a quarter of the total width to the left; with digits 10, x starts at -45 and steps
     // 18 each.
     Vector3 pos = new Vector3( -digits * CHAR_WIDTH * 0.25f,0 );
 
     for(int c = 0;c < asString.Length;++c) {
-      // A minus sign gives -1 here, which is not a valid sprite index.
       int digit = (int)System.Char.GetNumericValue(asString[c]);
 
       Image image = numbers[c];

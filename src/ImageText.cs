@@ -162,12 +162,11 @@ public class ImageText : MonoBehaviour
         characters.Add('=', sprites[51]);
         characters.Add('/', sprites[52]);
 
-        // This test always passes after the Add calls above, so the currency signs reuse the
-        // sprites already given to '9', '%' and '?'.
-        if (sprites.Length > 37) {
-            characters['£'] = sprites[37];
-            characters['$'] = sprites[38];
-            characters['€'] = sprites[39];
+        // A font list with the currency signs holds them after '/'.
+        if (sprites.Length > 55) {
+            characters['£'] = sprites[53];
+            characters['$'] = sprites[54];
+            characters['€'] = sprites[55];
         }
 
         initialised = true;

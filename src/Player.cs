@@ -320,10 +320,10 @@ public class Player : Actor {
                 dashUIs.Add(ui);
                 // Keeps dashUIsDs index-aligned with dashUIs, which ClearDashUI relies on.
                 dashUIsDs.Add(DepthSorter.last);
-                p = next;
                 if (p.x == Tile.map.camRightTile){
                     maxUI = ui;
                 }
+                p = next;
             }
             dashDir[d]=c>0;
             // When the path runs past the right camera column, the marker on that column is
@@ -338,8 +338,8 @@ public class Player : Actor {
         // Removes the hero's screen markers before the base kill, whether or not it is pooled.
         ClearDashUI();
         chargeAnim.active=false;
-        for (int i = 0; i < Tile.DIRS.Length; i++){
-            danger[Tile.DIRS[i]].active = false;
+        for (int i = 0; i < Tile.DIRS_NONE.Length; i++){
+            danger[Tile.DIRS_NONE[i]].active = false;
         }
         base.Kill(pool);
     }

@@ -51,7 +51,7 @@ public class PopUp : MonoBehaviour {
         } else {
             PopUpDelay _po = new PopUpDelay(prefab, delay);
 
-            if (inst.delayedPopUp == null) {
+            if (inst.delayedPopUp == null && inst.popUpQueue.Count == 0) {
                 inst.delayedPopUp = _po;
             } else {
                 inst.popUpQueue.Enqueue(_po);

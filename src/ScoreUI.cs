@@ -252,6 +252,8 @@ public class ScoreUI : MonoBehaviour {
                 }
             }
 
+            // The value may have changed while hidden, when UpdateDigits drew nothing.
+            if (value && !_image) UpdateDigits();
 
         }
 

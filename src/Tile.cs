@@ -404,11 +404,11 @@ public class Tile
 
     public void GetGfxTilePos(out int x, out int y)
     {
-        // Turns the rendered position back into grid cells (16 units per tile, y running
-        // downward). This reads the live transform, which may be partway through a move, rather
-        // than pos.
+        // Turns the rendered position back into grid cells (16 units per tile, y flipped by the
+        // map's pixel height as in ScreenVec). This reads the live transform, which may be partway
+        // through a move, rather than pos.
         x = Mathf.FloorToInt(gameObject.transform.localPosition.x / 16f);
-        y = Mathf.FloorToInt(gameObject.transform.localPosition.y / -16f);
+        y = Mathf.FloorToInt((map.scaledHeight - gameObject.transform.localPosition.y) / 16f);
     }
 
     public Tile Next(Dir dir)

@@ -73,6 +73,10 @@ public class PartsTests {
         ease.SetMove(new Vector3(0, 0), Easing.QuadEaseOut, 10);
         ease.Finish();
         Assert.Equal(new Vector3(0, 0), r.transform.localPosition);
+        var unplaced = new EaseGfx(new Vector3(16, 8), Easing.Linear, 2);
+        unplaced.gameObject = r.gameObject;
+        unplaced.Main(); unplaced.Main();
+        Assert.Equal(new Vector3(16, 8), r.transform.localPosition);
     }
 
     [Fact]
@@ -187,6 +191,7 @@ public class PartsTests {
         Assert.Equal(new Vector3(3, 6, 1), destroyed.transform.localPosition);
         destroyed.SetPosFromMap(10, 2, map);
         Assert.Equal(7, destroyed.v.y);
+        Assert.Equal(7, destroyed.transform.localPosition.y);
         destroyed.FadeAlpha(-0.4f);
         destroyed.FadeAlpha(-0.8f);
         Assert.Equal(0, destroyed.renderer.color.a);
@@ -355,6 +360,8 @@ public class PartsTests {
         Assert.Same(wall, scout.Next(Tile.Dir.RIGHT));
         Assert.Same(wall, scout.Next(7));
         Assert.Null(scout.Next(Tile.Dir.UP));
+        wall.GetGfxTilePos(out int x, out int y);
+        Assert.Equal((4, 4), (x, y));
         scout.SetMirror();
         Assert.Equal(new Vector3(-1, 1, 1), scout.transform.localScale);
         scout.dir = Tile.Dir.DOWN;

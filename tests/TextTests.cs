@@ -79,6 +79,11 @@ public class TextTests {
         var death = Harness.Open<DeathPopUp>();
         Assert.Equal(16, death.title.lines[0][0].sprite.rect.width);
         Assert.Equal(8, death.msg.lines[0][0].sprite.rect.width);
+        var text = new GameObject("text").AddComponent<ImageText>();
+        text.fontList = new GameObject("currency").AddComponent<FontList>();
+        text.fontList.sprites = Enumerable.Range(0, 56).Select(i => Sprite.Create("glyph" + i, 8, 8)).ToArray();
+        text.SetText("9£$€");
+        Assert.Equal(new[] { "glyph37", "glyph53", "glyph54", "glyph55" }, text.lines[0].Select(i => i.sprite.name));
     }
 
     [Fact]
@@ -119,6 +124,8 @@ public class TextTests {
         num.SetValue(7);
         Assert.Equal(new[] { "numbers_0", "numbers_7" }, num.numbers.Select(i => i.sprite.name));
         Assert.Equal(new float[] { -9, 9 }, num.numbers.Select(i => i.transform.localPosition.x));
+        num.SetValue(-5);
+        Assert.Equal(new[] { "numbers_0", "numbers_0" }, num.numbers.Select(i => i.sprite.name));
         num.SetVisible(false);
         Assert.All(num.numbers, i => Assert.False(i.enabled));
     }
@@ -149,6 +156,7 @@ public class TextTests {
         ui.value = 5;
         ui.visible = true;
         Assert.Equal(2, ui.numbers.Count(i => i.enabled));
+        Assert.Equal(new[] { "big0", "big5" }, ui.numbers.Take(2).Select(i => i.sprite.name));
         ui.SetImage(Sprite.Create("star", 8, 8));
         Assert.Equal("star", ui.numbers[0].sprite.name);
         Assert.True(ui.numbers[0].enabled && !ui.numbers[1].enabled);
