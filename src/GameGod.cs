@@ -221,7 +221,7 @@ public class GameGod : MonoBehaviour
                         List<Tile> origin = new List<Tile>();
                         // The path fill is seeded from the player's tile, so enemies deciding next
                         // see distances from the player's new position.
-                        origin.Add(map.player as Tile);
+                        origin.Add(map.player);
                         map.FillPath(origin);
 
                         // tell all enemies to decide what to do

@@ -397,7 +397,7 @@ public class ImageText : MonoBehaviour
                 spriteInsert = null;
 
                 // Tracking goes only between adjacent glyphs, never right after a space.
-                if (line1.Count > 0 && (bool)line1[line1.Count - 1]) {
+                if (line1.Count > 0 && line1[line1.Count - 1]) {
                     lineWidth += tracking;
                     lastWordWidth += tracking;
                 }
@@ -415,7 +415,7 @@ public class ImageText : MonoBehaviour
                 // probaby instead of making boxes
                 // assume a space
 
-                if (line1.Count > 0 && (bool)line1[line1.Count - 1]) {
+                if (line1.Count > 0 && line1[line1.Count - 1]) {
                     lineWidthPreLastWord = lineWidth;
                 }
 

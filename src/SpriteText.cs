@@ -373,7 +373,7 @@ public class SpriteText : MonoBehaviour
 			{
 				if ( insert == null )
 				{
-					spriteToUse = (Sprite)characters[c];
+					spriteToUse = characters[c];
 				}
 				else
 				{

@@ -235,7 +235,7 @@ public class Tile
                 gg.CreateDebris(id, pos, 4);
                 // A potion only gives dashes while the player is active, but it always breaks and
                 // scores.
-                if (((Tile)map.player).active)
+                if (map.player.active)
                 {
                     map.player.dashCount += 2;
                     map.player.quaffed = true;
