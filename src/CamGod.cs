@@ -50,14 +50,13 @@ public class CamGod
 		SetCameraOrthographic ();
 			
 		// we use this to sort out where each corner of the screen is
-		Dictionary<Corner, Vector2> a = new Dictionary<Corner, Vector2> ();
+		corners = new Dictionary<Corner, Vector2> ();
 		// Half extents in world units: with size 80 and a 3:2 screen, TR is (120, 80), so WIDTH is
 		// 240 and HEIGHT is 160.
-		a.Add (Corner.TR, new Vector2 ( Camera.main.orthographicSize * Screen.width / Screen.height,  Camera.main.orthographicSize));
-		a.Add (Corner.TL, new Vector2 (-Camera.main.orthographicSize * Screen.width / Screen.height,  Camera.main.orthographicSize));
-		a.Add (Corner.BR, new Vector2 ( Camera.main.orthographicSize * Screen.width / Screen.height, -Camera.main.orthographicSize));
-		a.Add (Corner.BL, new Vector2 (-Camera.main.orthographicSize * Screen.width / Screen.height, -Camera.main.orthographicSize));
-		corners = a;	
+		corners.Add (Corner.TR, new Vector2 ( Camera.main.orthographicSize * Screen.width / Screen.height,  Camera.main.orthographicSize));
+		corners.Add (Corner.TL, new Vector2 (-Camera.main.orthographicSize * Screen.width / Screen.height,  Camera.main.orthographicSize));
+		corners.Add (Corner.BR, new Vector2 ( Camera.main.orthographicSize * Screen.width / Screen.height, -Camera.main.orthographicSize));
+		corners.Add (Corner.BL, new Vector2 (-Camera.main.orthographicSize * Screen.width / Screen.height, -Camera.main.orthographicSize));
 		WIDTH  = (corners[Corner.TR] - corners[Corner.TL]).x;
 		HEIGHT = (corners[Corner.TR] - corners[Corner.BR]).y;
 		HALF_WIDTH = WIDTH * 0.5f;

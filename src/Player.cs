@@ -57,7 +57,7 @@ public class Player : Actor {
                             case State.DASH_ATTACK:
                             if (victim != null){
                                 victim.Hit(dir);
-                            } else if (victim==null){
+                            } else {
                                 SoundGod.PlayDistSfx("bump", pos);
                             }
                             // A quaffed dash attack adds two charges, which alone reaches the dash

@@ -47,7 +47,7 @@ public class PopUp : MonoBehaviour {
     /// </summary>
     public static void Create (GameObject prefab, int delay = 0) {
         if (delay == 0) {
-            GameObject po = GameObject.Instantiate( prefab, inst.transform);
+            GameObject.Instantiate( prefab, inst.transform);
         } else {
             PopUpDelay _po = new PopUpDelay(prefab, delay);
 

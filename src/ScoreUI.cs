@@ -196,10 +196,6 @@ public class ScoreUI : MonoBehaviour {
             _color.a = value;
 
             if (numbers != null && numbers.Length > 0 && numbers[0] != null) {
-                // This reassigns the value already set on the line above and has no further
-                // effect.
-                _color.a = alpha;
-
                 if (_image) {
                     numbers[0].color = _color;
                 } else {

@@ -122,7 +122,6 @@ public class Tile
                 // Scouts pick a random heading; vertical and horizontal headings use separate
                 // animation scenes, and SetMirror flips the sprite for DOWN and RIGHT.
                 dir = Rng.Pick(DIRS);
-                Sprite spr = null;
                 GetRenderer(Lib.inst.blank, "scout");
                 if (dir == Dir.UP || dir == Dir.DOWN)
                 {
@@ -509,9 +508,7 @@ public class Tile
 
     public override string ToString()
     {
-        string s = string.Empty;
-        s += pos + " " + id;
-        return s;
+        return pos + " " + id;
     }
 
     /// <summary>
@@ -627,12 +624,10 @@ public class Tile
     {
         DIR_ROTATION = new Dictionary<Dir, Quaternion>();
         Vector3 rotVec = new Vector3();
-        rotVec = new Vector3();
         DIR_ROTATION[Dir.UP] = DIR_ROTATION[Dir.NONE] = Quaternion.identity;
         Quaternion quat;
 
         rotVec.z = -90f;
-        quat = new Quaternion();
         quat = Quaternion.identity;
         quat.eulerAngles = rotVec;
         DIR_ROTATION[Dir.RIGHT] = quat;
@@ -679,10 +674,10 @@ public class Tile
     /// </summary>
     public static Dictionary<Dir, Vector3> DIR_TO_STEP = new Dictionary<Dir, Vector3>
 	{
-		{ Dir.UP    , Vector3.up + new Vector3(0f, 0f) },
-		{ Dir.RIGHT , Vector3.right + new Vector3(0f, 0f) },
-		{ Dir.DOWN  , Vector3.down + new Vector3(0f, 0f) },
-		{ Dir.LEFT      , Vector3.left + new Vector3(0f, 0f) },
+		{ Dir.UP    , Vector3.up },
+		{ Dir.RIGHT , Vector3.right },
+		{ Dir.DOWN  , Vector3.down },
+		{ Dir.LEFT      , Vector3.left },
 	};
 
     /// <summary>
