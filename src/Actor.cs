@@ -185,7 +185,7 @@ public class Actor : Tile {
         case State.ATTACK:
             dest = ScreenVec(pos.Dir(dir, 1));
             ease = Easing.Nope;
-            frames = 3;
+            frames = MOVE_FRAMES;
             // state was assigned action above, so this tests the requested action: ATTACK calls
             // Hit on the victim, HUMP_HIT stuns an Actor victim, and HUMP hits nothing.
             if (state == State.ATTACK) {
@@ -209,9 +209,9 @@ public class Actor : Tile {
             frames = pos.DistTo(prevPos);
             gfx = new EaseGfx(renderer, dest, ease, frames);
             ease = Easing.Nope;
-            frames = 3;
+            frames = MOVE_FRAMES;
             gfx.next = new EaseGfx(renderer, dest, ScreenVec(pos.Dir(dir,
-                            1)), ease, 3);
+                            1)), ease, MOVE_FRAMES);
             break;
         case State.DASH_ATTACK:
             goto case State.DASH;
@@ -219,9 +219,9 @@ public class Actor : Tile {
             goto case State.DASH;
         case State.DODGE:
             ease = Easing.Linear;
-            frames = 3;
+            frames = MOVE_FRAMES;
             gfx = new EaseGfx(renderer, ScreenVec(pos.Dir(dir, 1)),
-                    ScreenVec(pos), ease, 3);
+                    ScreenVec(pos), ease, MOVE_FRAMES);
             // The sprite jumps to the neighbouring tile and eases back to pos over 3 frames, so a
             // dodge shows as a quick step out and back.
             transform.localPosition = ScreenVec(pos.Dir(dir, 1));
@@ -229,7 +229,7 @@ public class Actor : Tile {
         case State.EGG:
             dest = ScreenVec(pos.Dir(dir, 1));
             ease = Easing.Linear;
-            frames = 3;
+            frames = MOVE_FRAMES;
             victim.Hit(dir, false);
             // The eater moves forward and a TRIBBLE tile is placed on the tile it left; both are
             // stunned for 2 turns and harmless until the egg hatches.
@@ -261,7 +261,7 @@ public class Actor : Tile {
         case State.PUSH:
             if (Push()) {
                 ease = Easing.Linear;
-                frames = 3;
+                frames = MOVE_FRAMES;
                 dest = ScreenVec();
             } else
                 state = State.IDLE;
@@ -270,7 +270,7 @@ public class Actor : Tile {
             goto case State.WALK;
         case State.WALK:
             ease = Easing.Linear;
-            frames = 3;
+            frames = MOVE_FRAMES;
             break;
         case State.ROTATE:
             count = 3;
@@ -340,7 +340,7 @@ public class Actor : Tile {
                 goto case ID.DODGER;
             } else {
                 dir = Chase();
-                if (dir != 0) {
+                if (dir != Dir.NONE) {
                     SetState(Move(dir, false),
                             dir);
                     break;
@@ -355,7 +355,7 @@ public class Actor : Tile {
         case ID.BOMB_GOLEM:
             dir = Chase();
             // Golems stop when they are one tile from the player.
-            if (dir != 0 &&
+            if (dir != Dir.NONE &&
                     pos.DistTo(map.player.pos) != 1) {
                 SetState(Move(dir, false),
                         dir);
@@ -366,7 +366,7 @@ public class Actor : Tile {
 
         // dodge
         case ID.DODGER:
-            if (dir != 0) {
+            if (dir != Dir.NONE) {
                 SetState(State.DODGE,
                         dir);
                 // Clearing dir makes the next dodge need a newly set direction.
@@ -382,7 +382,7 @@ public class Actor : Tile {
             goto case ID.TRIBBLE;
         case ID.TRIBBLE:
             var d = Chase();
-            if (d == 0) {
+            if (d == Dir.NONE) {
                 state = State.IDLE;
                 return;
             }

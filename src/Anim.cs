@@ -44,10 +44,7 @@ public class Anim {
     public Dictionary<string, AnimScene> scenes;
 
     public const float STEPS = 30f;
-    /// <summary>
-    /// 1 / STEPS.
-    /// </summary>
-    public const float INV_STEPS = 0.033333335f;
+    public const float INV_STEPS = 1f/STEPS;
 
     // pass in root or child object as renderer, optionally with a starting scene
     public Anim(SpriteRenderer renderer, DepthSorter depthSorter = null, Dictionary<string, AnimScene> scenes = null, string sceneSet = null) {

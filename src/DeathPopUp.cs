@@ -21,11 +21,11 @@ public class DeathPopUp : MonoBehaviour{
     // Equal scores count as a new best.
     if( ScorePanel.score.n < ScorePanel.bestScore.n ) {
       // Pads to seven digits, so 42 shows as 0000042.
-      alt += "best  " + ScorePanel.bestScore.n.ToString("D" + 7);
+      alt += "best  " + ScorePanel.bestScore.n.ToString("D" + ScorePanel.DIGITS);
     } else {
       alt += "new  best!";
     }
-    msg.text = alt + "\n\nscore  " + ScorePanel.score.n.ToString("D" + 7);
+    msg.text = alt + "\n\nscore  " + ScorePanel.score.n.ToString("D" + ScorePanel.DIGITS);
   }
 
   void Update() {

@@ -12,7 +12,7 @@ public class DebrisGfx : Gfx
 	public const int DELAY = 30;
 	public const int FLICKER_DELAY = 15;
 	public const float FADE_DEPTH = 32f;
-	public const float FADE_STEP = 0.03125f;
+	public const float FADE_STEP = 1f/FADE_DEPTH;
 	public bool killOffScreen;
 	// internal
 	public Vector3 speed;
@@ -39,7 +39,7 @@ public class DebrisGfx : Gfx
 		killMethod = KillMethod.LEVEL_SPRITE_POOL;
 	} 
 	
-	public static Rect tileRect = new Rect (0, 0, 16, 16);
+	public static Rect tileRect = new Rect (0, 0, Map.SCALE, Map.SCALE);
 	
 	// internal
 	public static float vx, vy, avx, avy, cx, cy;
@@ -55,10 +55,10 @@ public class DebrisGfx : Gfx
 		v = v + speed;// step down speed
 
 		// pixel perfect 3 in 1 iso tile collisions
-		int xs = Mathf.FloorToInt((v.x-size.x)*0.0625f);
-		int ys = Mathf.FloorToInt((v.y-size.y)*0.0625f);
-		int xe = Mathf.FloorToInt((v.x+size.x)*0.0625f);
-		int ye = Mathf.FloorToInt((v.y+size.y)*0.0625f);
+		int xs = Mathf.FloorToInt((v.x-size.x)*Map.INV_SCALE);
+		int ys = Mathf.FloorToInt((v.y-size.y)*Map.INV_SCALE);
+		int xe = Mathf.FloorToInt((v.x+size.x)*Map.INV_SCALE);
+		int ye = Mathf.FloorToInt((v.y+size.y)*Map.INV_SCALE);
 		
 		// The loop names are swapped: y walks tile columns and x walks tile rows of the screen,
 		// which counts up from the bottom; p takes the map row, which counts down from the top.
@@ -66,8 +66,8 @@ public class DebrisGfx : Gfx
 		{for (int x = ys; x <= ye; x++)
 			{
 				p.x = y; p.y = gg.map.height - 1 - x;
-				tileRect.x = y*16f;
-				tileRect.y = x*16f;
+				tileRect.x = y*Map.SCALE;
+				tileRect.y = x*Map.SCALE;
 				if (gg.map.ContainsTile(p)==false)
 					continue;
 				
@@ -139,8 +139,8 @@ public class DebrisGfx : Gfx
 		}
 		
 		// to be made pixel perfect, finish a curve ?
-		p.x = Mathf.FloorToInt (v.x*0.0625f);
-		p.y = Mathf.FloorToInt (v.y*0.0625f);
+		p.x = Mathf.FloorToInt (v.x*Map.INV_SCALE);
+		p.y = Mathf.FloorToInt (v.y*Map.INV_SCALE);
 		
 		// to be made pixel perfect, finish a curve ?
 		// easy enough to do - this is done for z to keep smooth motion ?
@@ -159,7 +159,7 @@ public class DebrisGfx : Gfx
 		objPos.z = transform.localPosition.z; 
 		transform.localPosition = objPos;
 
-		ds.zPos = 15.7f - v.z;
+		ds.zPos = Tile.OBJ_Z - v.z;
 		
 		if (killOffScreen && gg.OnScreen (objPos.x, objPos.y, 16f) == false) {
 			active = false;

@@ -44,7 +44,7 @@ public class GameGod : MonoBehaviour
     [HideInInspector] public GameObject poolAnchor, anchor;
 
     /// <summary>
-    /// Frames left in the current ENEMY_MOVE phase; set to 3 when enemies are told to decide.
+    /// Frames left in the current ENEMY_MOVE phase; set to Tile.MOVE_FRAMES when enemies are told to decide.
     /// </summary>
     int count;
 
@@ -231,7 +231,7 @@ public class GameGod : MonoBehaviour
 
                         // enemies move for a fixed number of frames
                         state = State.ENEMY_MOVE;
-                        count = 3;
+                        count = Tile.MOVE_FRAMES;
                     }
                 }
 
@@ -511,7 +511,7 @@ public class GameGod : MonoBehaviour
     public void RatchetScroll() {
         // Converts the camera's left edge, shifted by 1.6, to a column by dividing by 16; a left
         // edge of 30.4 gives (30.4 + 1.6) * 0.0625 = 2.
-        var ratchet = Mathf.FloorToInt((camGod.real.x - (CamGod.WIDTH * 0.5f) + 1.6f) * 0.0625f);
+        var ratchet = Mathf.FloorToInt((camGod.real.x - CamGod.HALF_WIDTH + 1.6f) * Map.INV_SCALE);
 
         // set 1x left
         if (map.x < ratchet) {

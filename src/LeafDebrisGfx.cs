@@ -10,7 +10,7 @@ public class LeafDebrisGfx : Gfx
 	public const int DELAY = 90;
 	public const int FLICKER_DELAY = 15;
 	public const float FADE_DEPTH = 32f;
-	public const float FADE_STEP = 0.03125f;
+	public const float FADE_STEP = 1f/FADE_DEPTH;
 	// external
 	public float r;
 	public float rStep;
@@ -47,7 +47,7 @@ public class LeafDebrisGfx : Gfx
 		renderer.color = HIDE_COL;
 	}
 	
-	public static Rect tile = new Rect (0, 0, 16, 16);
+	public static Rect tile = new Rect (0, 0, Map.SCALE, Map.SCALE);
 	
 	// internal
 	public static float vx, vy, avx, avy, cx, cy;
@@ -69,8 +69,8 @@ public class LeafDebrisGfx : Gfx
 		v = v + speed;// step down speed
 
 		// to be made pixel perfect, finish a curve ?
-		p.x = Mathf.FloorToInt (v.x/16f);
-		p.y = Mathf.FloorToInt (v.y/16f);
+		p.x = Mathf.FloorToInt (v.x/Map.SCALE);
+		p.y = Mathf.FloorToInt (v.y/Map.SCALE);
 		
 		// to be made pixel perfect, finish a curve ?
 		// easy enough to do - this is done for z to keep smooth motion ?
@@ -92,7 +92,7 @@ public class LeafDebrisGfx : Gfx
 		transform.localPosition = objPos;
 
 		// remember that the actual position is up beyond the render as we are tricking depth sort into placing z axis onscreen
-		ds.zPos = 15.7f - v.z;
+		ds.zPos = Tile.OBJ_Z - v.z;
 		
 		if(killOffScreen)
 		{

@@ -98,7 +98,7 @@ public class Map : Oblong {
 
 	public void UpdateCamTarget () {
 		gg.camGod.setTarget(
-			new Vector3(left * SCALE + CamGod.WIDTH * 0.5f,
+			new Vector3(left * SCALE + CamGod.HALF_WIDTH,
 				 8f + scaledHeight * 0.5f)
 		);
 	}
@@ -709,7 +709,7 @@ public class Map : Oblong {
 	public void Blast(Pos pos, Tile.Dir dir) {
 		Tile.Dir flip = Tile.FLIP_DIR[dir];
 
-		for (int i = 0; i < 4; i++) {
+		for (int i = 0; i < Tile.DIRS.Length; i++) {
 			Tile.Dir d = Tile.DIRS[i];
 			if (flip == d) {
 				continue;

@@ -406,8 +406,8 @@ public class Tile
         // Turns the rendered position back into grid cells (16 units per tile, y flipped by the
         // map's pixel height as in ScreenVec). This reads the live transform, which may be partway
         // through a move, rather than pos.
-        x = Mathf.FloorToInt(gameObject.transform.localPosition.x / 16f);
-        y = Mathf.FloorToInt((map.scaledHeight - gameObject.transform.localPosition.y) / 16f);
+        x = Mathf.FloorToInt(gameObject.transform.localPosition.x / Map.SCALE);
+        y = Mathf.FloorToInt((map.scaledHeight - gameObject.transform.localPosition.y) / Map.SCALE);
     }
 
     public Tile Next(Dir dir)
@@ -517,12 +517,12 @@ public class Tile
     /// </summary>
     public Vector3 ScreenVec()
     {
-        return new Vector3((pos.x + 0.5f) * 16f, map.scaledHeight - (pos.y + 0.5f) * 16f, 0f);
+        return new Vector3((pos.x + 0.5f) * Map.SCALE, map.scaledHeight - (pos.y + 0.5f) * Map.SCALE, 0f);
     }
 
     public static Vector3 ScreenVec(Pos pos)
     {
-        return new Vector3((pos.x + 0.5f) * 16f, map.scaledHeight - (pos.y + 0.5f) * 16f, 0f);
+        return new Vector3((pos.x + 0.5f) * Map.SCALE, map.scaledHeight - (pos.y + 0.5f) * Map.SCALE, 0f);
     }
 
     /// <summary>
