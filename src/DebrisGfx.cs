@@ -60,14 +60,14 @@ public class DebrisGfx : Gfx
 		int xe = Mathf.FloorToInt((v.x+size.x)*Map.INV_SCALE);
 		int ye = Mathf.FloorToInt((v.y+size.y)*Map.INV_SCALE);
 		
-		// The loop names are swapped: y walks tile columns and x walks tile rows of the screen,
-		// which counts up from the bottom; p takes the map row, which counts down from the top.
-		for (int y = xs; y <= xe; y++)
-		{for (int x = ys; x <= ye; x++)
+		// x walks tile columns and y walks tile rows of the screen, which counts up from the
+		// bottom; p takes the map row, which counts down from the top.
+		for (int x = xs; x <= xe; x++)
+		{for (int y = ys; y <= ye; y++)
 			{
-				p.x = y; p.y = gg.map.height - 1 - x;
-				tileRect.x = y*Map.SCALE;
-				tileRect.y = x*Map.SCALE;
+				p.x = x; p.y = gg.map.height - 1 - y;
+				tileRect.x = x*Map.SCALE;
+				tileRect.y = y*Map.SCALE;
 				if (gg.map.ContainsTile(p)==false)
 					continue;
 				

@@ -273,7 +273,7 @@ public class ImageText : MonoBehaviour
 
         List<Image> line1 = new List<Image>();
         List<Image> line2 = new List<Image>();
-        List<Image> sprites = new List<Image>();
+        List<Image> insertImages = new List<Image>();
 
         string textLine = string.Empty;
 
@@ -385,7 +385,7 @@ public class ImageText : MonoBehaviour
                 // Inline sprites keep their own colours rather than taking the text colour.
                 if (sprite == spriteInsert) {
                     image.color = Color.white;
-                    sprites.Add(image);
+                    insertImages.Add(image);
                 } else {
                     image.color = color;
                 }
@@ -575,13 +575,13 @@ public class ImageText : MonoBehaviour
         _endOfLine = new Vector3(xx + xTemp, 0f);
         endOfLineSet = true;
 
-        if (sprites.Count > 0) {
-            foreach(Image sprite1 in sprites) {
+        if (insertImages.Count > 0) {
+            foreach(Image insertImage in insertImages) {
                 // Moves inline sprites by their pivot offset, taken from bounds, so that
                 // off-centre pivots still line up.
-                Vector3 _correctionOffset = new Vector3(sprite1.sprite.bounds.min.x + (sprite1.sprite.bounds.size.x * 0.5f), sprite1.sprite.bounds.min.y + (sprite1.sprite.bounds.size.y * 0.5f));
+                Vector3 _correctionOffset = new Vector3(insertImage.sprite.bounds.min.x + (insertImage.sprite.bounds.size.x * 0.5f), insertImage.sprite.bounds.min.y + (insertImage.sprite.bounds.size.y * 0.5f));
 
-                sprite1.gameObject.transform.localPosition -= _correctionOffset;
+                insertImage.gameObject.transform.localPosition -= _correctionOffset;
             }
         }
     }

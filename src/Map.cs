@@ -141,12 +141,12 @@ public class Map : Oblong {
 
 			// Wall density grows by 0.01 per chunk and caps at 0.4; for example chunk 5 gives
 			// 0.35, and chunk 10 onward gives 0.4.
-			float rando = 0.30f + 0.010f * chunkCount;
-			if (rando > 0.4f) {
-				rando = 0.4f;
+			float wallDensity = 0.30f + 0.010f * chunkCount;
+			if (wallDensity > 0.4f) {
+				wallDensity = 0.4f;
 			}
 	
-			Fill(Tile.ID.WALL, newX, 0, length, planHeight, rando);
+			Fill(Tile.ID.WALL, newX, 0, length, planHeight, wallDensity);
 			Sprinkle(Tile.ID.INDESTRUCTIBLE, newX, 0, length, planHeight, 8);
 			Sprinkle(Tile.ID.GEM_WALL, newX, 0, length, planHeight, 3);
 			
@@ -517,9 +517,9 @@ public class Map : Oblong {
 
 		// In debug mode, shows the last map in pathList on the floor tiles.
 		if (gg.debugging) {
-			for (int line = x, stopY = x + width; line < stopY; line++){
-				for (int col = y, stopX = y + height; col < stopX; col++){
-					Pos pos = new Pos(line, col);
+			for (int col = x, stopX = x + width; col < stopX; col++){
+				for (int line = y, stopY = y + height; line < stopY; line++){
+					Pos pos = new Pos(col, line);
 					if (floor.ContainsKey(pos) &&
 						floor[pos].debugNum != null) {
 						if (path.ContainsKey(pos)) {

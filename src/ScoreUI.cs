@@ -91,7 +91,7 @@ public class ScoreUI : MonoBehaviour {
         // Too many digits are cut from the right, so with maxDigits 2, 123 shows as "12".
         if (str.Length > maxDigits) str = str.Substring(0,maxDigits);
 
-        Image _prite = null;
+        Image _number = null;
 
         float _totalWidth = 0f;
 
@@ -106,18 +106,18 @@ public class ScoreUI : MonoBehaviour {
         }
 
         for (int i=0; i<maxDigits; i++) {  
-            _prite = numbers[i];
+            _number = numbers[i];
 
             if (i<l) {
-                _prite.enabled = true;
+                _number.enabled = true;
                 int _digit = (int)char.GetNumericValue(str[i]);
-                _prite.sprite = _sprites[_digit];
+                _number.sprite = _sprites[_digit];
 
-                _totalWidth += _prite.sprite.bounds.size.x;
+                _totalWidth += _number.sprite.bounds.size.x;
 
-                _prite.rectTransform.sizeDelta = new Vector2(_prite.sprite.bounds.size.x, _prite.sprite.bounds.size.y);
+                _number.rectTransform.sizeDelta = new Vector2(_number.sprite.bounds.size.x, _number.sprite.bounds.size.y);
             } else {
-                _prite.enabled = false;
+                _number.enabled = false;
             }
                 
         }
@@ -139,15 +139,15 @@ public class ScoreUI : MonoBehaviour {
         }
 
         for (int i=0; i<l; i++) {  
-            _prite = numbers[i];
+            _number = numbers[i];
 
-            _prite.color = _color;
+            _number.color = _color;
 
-            _pos.x += _prite.sprite.bounds.size.x * 0.5f;
+            _pos.x += _number.sprite.bounds.size.x * 0.5f;
 
-            _prite.gameObject.transform.localPosition = _pos;
+            _number.gameObject.transform.localPosition = _pos;
 
-            if (i < str.Length - 1) _pos.x += _prite.sprite.bounds.size.x * 0.5f + tracking;
+            if (i < str.Length - 1) _pos.x += _number.sprite.bounds.size.x * 0.5f + tracking;
                 
         }
     }
@@ -155,20 +155,20 @@ public class ScoreUI : MonoBehaviour {
     public void SetImage (Sprite sprite) {
         _image = true;
 
-        Image _prite = null;
+        Image _number = null;
 
         for (int i=0; i<maxDigits; i++) {
-            _prite = numbers[i];
+            _number = numbers[i];
 
             if (i == 0) {
-                _prite.enabled = true;
-                _prite.sprite = sprite;
+                _number.enabled = true;
+                _number.sprite = sprite;
 
-                _prite.rectTransform.sizeDelta = new Vector2(_prite.sprite.bounds.size.x, _prite.sprite.bounds.size.y);
+                _number.rectTransform.sizeDelta = new Vector2(_number.sprite.bounds.size.x, _number.sprite.bounds.size.y);
 
-                _prite.transform.localPosition = offset;
+                _number.transform.localPosition = offset;
             } else {
-                _prite.enabled = false;
+                _number.enabled = false;
             }
                 
         }
