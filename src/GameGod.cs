@@ -44,7 +44,8 @@ public class GameGod : MonoBehaviour
     [HideInInspector] public GameObject poolAnchor, anchor;
 
     /// <summary>
-    /// Frames left in the current ENEMY_MOVE phase; set to Tile.MOVE_FRAMES when enemies are told to decide.
+    /// Frames left in the current ENEMY_MOVE phase; set to Tile.MOVE_FRAMES when enemies are told to
+    /// decide.
     /// </summary>
     int count;
 
